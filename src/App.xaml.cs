@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using System.Windows;
+using GameLauncher.SdkLog;
+using GameLauncher.Version;
+using System.Windows.Threading;
+using GameLauncher.Utility.Utils;
+using GameLauncher.File;
+using System.Diagnostics;
+using Microsoft.Win32;
+using GameLauncher.Web;
+using Window = System.Windows.Window;
+using Application = System.Windows.Application;
+
+namespace GameLauncher
+{
+	public partial class App : Application
+	{
+		protected override void OnStartup(StartupEventArgs e)
+		{
+			Process[] pc2 = System.Diagnostics.Process.GetProcessesByName("GameClient");
+			string productNameWithoutVersion = "CF8FenvitorGameClient";
+			foreach (Process p in pc2)
+			{
+				FileVersionInfo currentFileVersion = p.MainModule.FileVersionInfo;
+				if (currentFileVersion != null && currentFileVersion.FileName.Contains(productNameWithoutVersion))
+				{
+					VersionManager.Instance.SkipVersion = true;
+					break;
+				}
+			}
+
+			VersionManager.Instance.GetVersionInfo();
+			base.OnStartup(e);
+			ClientLogHelper.SendLog(10, 15001, "0", "0");
+			string programName = Process.GetCurrentProcess().MainModule.ModuleName;
+			programName = Path.GetFileNameWithoutExtension(programName);
+			if (Process.GetProcessesByName(programName).Length > 1)
+			{
+				MessageBox.Show("程序运行中...", "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+				Application.Current.Shutdown();
+			}
+		}
+	}
+}
