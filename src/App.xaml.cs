@@ -4,7 +4,7 @@ using System.Windows;
 using GameLauncher.SdkLog;
 using GameLauncher.Version;
 using System.Windows.Threading;
-using GameLauncher.Utility.Utils;
+using static GameLauncher.Utility.Utils;
 using GameLauncher.File;
 using System.Diagnostics;
 using Microsoft.Win32;

@@ -5,7 +5,7 @@ using System.Text;
 using System.Windows;
 using System.Diagnostics;
 using GameLauncher.File;
-using GameLauncher.Utility.Utils;
+using static GameLauncher.Utility.Utils;
 using GameLauncher.Version;
 using Microsoft.Win32;
 using System.Security.Cryptography;
@@ -228,6 +228,7 @@ namespace GameLauncher
 		private void StartDownLoad()
 		{
 			_tryCount = 0;
+			FileHelper.Instance.OnDownLoaderSpeed = speed => this.Dispatcher.Invoke(DispatcherPriority.Render, new Action(() => label.Content = GetDiskUnit(speed) + "/s"));
 			Thread thread = new Thread(DoDownLoad);
 			thread.Start();
 		}

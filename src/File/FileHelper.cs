@@ -27,7 +27,7 @@ namespace GameLauncher.File
 
         public string CombineFilePath(params string[] paths)
         {
-            return string.Empty;
+            return Path.Combine(paths);
         }
 
         public string AppendFileDirectorySeparatorChar(string dir)

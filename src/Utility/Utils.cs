@@ -222,5 +222,11 @@ namespace GameLauncher.Utility
                 }
             }
         }
+
+        public static class Win32
+        {
+            [DllImport("user32.dll", EntryPoint = "ShowWindow")]
+            public static extern bool ShowWindow(IntPtr hWnd, int nCmdShow);
+        }
     }
 }

@@ -1,0 +1,11 @@
+namespace GameLauncher.Web
+{
+    /// <summary>
+    /// Which INewDWWebBrowserEvent event raised a WebbrowserOnNewWindow event.
+    /// </summary>
+    public enum WebBrowserEvent
+    {
+        BeforeNavigate2,
+        NewWindow3
+    }
+}
