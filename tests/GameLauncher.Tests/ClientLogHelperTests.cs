@@ -38,7 +38,7 @@ namespace GameLauncher.Tests
         [Fact]
         public void SendLogReturnsWhenNothingAnswers()
         {
-            ClientLogHelper.ServerURL = "http://127.0.0.1:" + LocalServer.FreePort() + "/";
+            ClientLogHelper.ServerURL = LocalServer.FreeUrl();
             ClientLogHelper.SendLog(10, 15001, "0", "0");
         }
     }

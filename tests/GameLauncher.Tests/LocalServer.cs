@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 namespace GameLauncher.Tests
 {
     /// <summary>
-    /// An HttpListener on 127.0.0.1 that answers every request with one text and keeps the last request's body.
+    /// An HttpListener on 127.0.0.1 that answers every request with one text and keeps the first request's body.
     /// </summary>
     sealed class LocalServer : IDisposable
     {
@@ -17,7 +17,7 @@ namespace GameLauncher.Tests
 
         public LocalServer(string answer)
         {
-            Url = "http://127.0.0.1:" + FreePort() + "/";
+            Url = FreeUrl();
             listener.Prefixes.Add(Url);
             listener.Start();
             Task.Run(async () =>
@@ -42,14 +42,14 @@ namespace GameLauncher.Tests
             get { return body.Task.Wait(5000) ? body.Task.Result : null; }
         }
 
-        /// <summary>A port that nothing listens on.</summary>
-        public static int FreePort()
+        /// <summary>A URL on 127.0.0.1 whose port nothing listens on.</summary>
+        public static string FreeUrl()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            return port;
+            return "http://127.0.0.1:" + port + "/";
         }
 
         public void Dispose()

@@ -22,7 +22,7 @@ namespace GameLauncher.Tests
         [Fact]
         public void GetVersionInfoLeavesTheValuesEmptyWhenNothingAnswers()
         {
-            VersionManager.ServerURL = "http://127.0.0.1:" + LocalServer.FreePort() + "/";
+            VersionManager.ServerURL = LocalServer.FreeUrl();
             VersionManager.Instance.GetVersionInfo();
 
             Assert.Equal(string.Empty, VersionManager.Instance.GetDownLoadURL());
