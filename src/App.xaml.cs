@@ -22,11 +22,21 @@ namespace GameLauncher
 			string productNameWithoutVersion = "CF8FenvitorGameClient";
 			foreach (Process p in pc2)
 			{
-				FileVersionInfo currentFileVersion = p.MainModule.FileVersionInfo;
-				if (currentFileVersion != null && currentFileVersion.FileName.Contains(productNameWithoutVersion))
+				try
 				{
-					VersionManager.Instance.SkipVersion = true;
-					break;
+					FileVersionInfo currentFileVersion = p.MainModule.FileVersionInfo;
+					if (currentFileVersion != null && currentFileVersion.FileName.Contains(productNameWithoutVersion))
+					{
+						VersionManager.Instance.SkipVersion = true;
+						break;
+					}
+				}
+				// 无权读取（提权运行、位数不同）或枚举时已退出的进程跳过
+				catch (System.ComponentModel.Win32Exception)
+				{
+				}
+				catch (InvalidOperationException)
+				{
 				}
 			}
 

@@ -336,7 +336,12 @@ namespace GameLauncher
 					MessageBox.Show("游戏程序 Zip文件 MD5校验失败!!");
 					Thread.Sleep(2000);
 					curDownLoadValue = 0;
-					_tryCount = 0;
+					if (_tryCount++ >= _tryConnentCount)
+					{
+						MessageBox.Show("已超出最大重连次数，请重新打开应用程序！");
+						this.Dispatcher.Invoke(DispatcherPriority.Send, invokeClose);
+						return;
+					}
 					DoDownLoad();
 				}
 			}
