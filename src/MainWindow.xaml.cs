@@ -80,6 +80,7 @@ namespace GameLauncher
 				registryDict[DOWNLOAD_FILE] = DOWNLOAD_FILE_VALUE;
 				registryDict[EXE_FILE] = EXE_FILE_VALUE;
 				registryDict[VERSION_FILE] = VERSION_FILE_VALUE;
+				rkey.Close();
 			}
 		}
 
@@ -89,21 +90,23 @@ namespace GameLauncher
 		/// <returns></returns>
 		private bool SearchRegistryKey()
 		{
-			RegistryKey rkey = Registry.CurrentUser.OpenSubKey(APP_REGISTRY_KEY_PATH);
-			if (rkey == null)
-				return false;
-
-			string[] values = rkey.GetValueNames();
-			if (values == null)
-				return false;
-			if (values.Length == 0)
-				return false;
-			foreach (string name in values)
+			using (RegistryKey rkey = Registry.CurrentUser.OpenSubKey(APP_REGISTRY_KEY_PATH))
 			{
-				object value = rkey.GetValue(name);
-				registryDict.Add(name, value);
+				if (rkey == null)
+					return false;
+
+				string[] values = rkey.GetValueNames();
+				if (values == null)
+					return false;
+				if (values.Length == 0)
+					return false;
+				foreach (string name in values)
+				{
+					object value = rkey.GetValue(name);
+					registryDict.Add(name, value);
+				}
+				return true;
 			}
-			return true;
 		}
 
 		private void GotoDwonLoad()
@@ -243,12 +246,15 @@ namespace GameLauncher
 			try
 			{
 				//根据全路径打开一个文件流
-				FileStream file = System.IO.File.OpenRead(filePath);
-				//计算器MD5值
-				byte[] md5Info = MD5.Create().ComputeHash(file);
-				file.Close();
-				// 转换为16进制
-				return BitConverter.ToString(md5Info).Replace("-", String.Empty).ToLower();
+				using (FileStream file = System.IO.File.OpenRead(filePath))
+				using (MD5 md5 = MD5.Create())
+				{
+					//计算器MD5值
+					byte[] md5Info = md5.ComputeHash(file);
+					file.Close();
+					// 转换为16进制
+					return BitConverter.ToString(md5Info).Replace("-", String.Empty).ToLower();
+				}
 			}
 			catch (Exception ex)
 			{
@@ -294,7 +300,7 @@ namespace GameLauncher
 					httpWebRequest.ReadWriteTimeout = 10000;
 					if (localFileStream != null)
 					{
-						httpWebRequest.AddRange(Convert.ToInt32(localFileStream.Length));
+						httpWebRequest.AddRange(localFileStream.Length);
 					}
 					httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 					if (httpWebResponse.ContentLength > -1)

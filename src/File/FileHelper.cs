@@ -213,24 +213,26 @@ namespace GameLauncher.File
         {
             try
             {
-                FileStream sw = new FileStream(outputPath, FileMode.Create);
-                Byte[] buffer = new Byte[16384];
-                int i = 0;
-                long total = len;
-                while (len > 0)
+                using (FileStream sw = new FileStream(outputPath, FileMode.Create))
                 {
-                    int size = fileStream.Read(buffer, 0, buffer.Length);
-                    if (size <= 0)
-                        break;
-                    sw.Write(buffer, 0, size);
-                    //进度条
-                    i += size;
-                    if (onProgress != null)
-                        onProgress(size, total);
-                    len -= size;
+                    Byte[] buffer = new Byte[16384];
+                    int i = 0;
+                    long total = len;
+                    while (len > 0)
+                    {
+                        int size = fileStream.Read(buffer, 0, buffer.Length);
+                        if (size <= 0)
+                            break;
+                        sw.Write(buffer, 0, size);
+                        //进度条
+                        i += size;
+                        if (onProgress != null)
+                            onProgress(size, total);
+                        len -= size;
+                    }
+                    sw.Flush();
+                    sw.Close();
                 }
-                sw.Flush();
-                sw.Close();
                 GC.Collect();
             }
             catch (Exception e)
@@ -250,56 +252,60 @@ namespace GameLauncher.File
             {
                 long total = 0;
                 long length = stream.Length;
-                ZipInputStream zip_inputstream = new ZipInputStream(stream);
-                ZipEntry zip_entry;
-                string currentFileName = string.Empty;
-                Byte[] buffer = new Byte[16384];
-                while ((zip_entry = zip_inputstream.GetNextEntry()) != null)
+                using (ZipInputStream zip_inputstream = new ZipInputStream(stream))
                 {
-                    // Entry paths are joined to unZipPath by plain concatenation, so unZipPath
-                    // should end with a separator. "D:\Game\" gives directory "D:\Game", and entry
-                    // "data/a.pak" goes to "D:\Game\data/a.pak".
-                    string directory = Path.GetDirectoryName(unZipPath);
-                    string entry = Path.GetFileName(zip_entry.Name);
-                    if (!string.IsNullOrEmpty(directory))
-                        Directory.CreateDirectory(directory);
-                    // Directory entries have no file name and are skipped, as are entries with
-                    // zero compressed size, so no files are created for them.
-                    if (!string.IsNullOrEmpty(entry) && zip_entry.CompressedSize != 0)
+                    ZipEntry zip_entry;
+                    string currentFileName = string.Empty;
+                    Byte[] buffer = new Byte[16384];
+                    while ((zip_entry = zip_inputstream.GetNextEntry()) != null)
                     {
-                        string write_data_path = unZipPath + zip_entry.Name;
-                        // Entries whose resolved path falls outside the target directory, for
-                        // example through "..", are skipped without notice.
-                        if (!IsWithinDirectory(directory, write_data_path))
-                            continue;
-                        directory = Path.GetDirectoryName(write_data_path);
-                        Directory.CreateDirectory(directory);
-                        FileStream fs = System.IO.File.Create(write_data_path);
-                        long _length = zip_inputstream.Length;
-                        while (_length > 0)
+                        // Entry paths are joined to unZipPath by plain concatenation, so unZipPath
+                        // should end with a separator. "D:\Game\" gives directory "D:\Game", and entry
+                        // "data/a.pak" goes to "D:\Game\data/a.pak".
+                        string directory = Path.GetDirectoryName(unZipPath);
+                        string entry = Path.GetFileName(zip_entry.Name);
+                        if (!string.IsNullOrEmpty(directory))
+                            Directory.CreateDirectory(directory);
+                        // Directory entries have no file name and are skipped, as are entries with
+                        // zero compressed size, so no files are created for them.
+                        if (!string.IsNullOrEmpty(entry) && zip_entry.CompressedSize != 0)
                         {
-                            int size = zip_inputstream.Read(buffer, 0, buffer.Length);
-                            fs.Write(buffer, 0, size);
-                            _length -= size;
+                            string write_data_path = unZipPath + zip_entry.Name;
+                            // Entries whose resolved path falls outside the target directory, for
+                            // example through "..", are skipped without notice.
+                            if (!IsWithinDirectory(directory, write_data_path))
+                                continue;
+                            directory = Path.GetDirectoryName(write_data_path);
+                            Directory.CreateDirectory(directory);
+                            using (FileStream fs = System.IO.File.Create(write_data_path))
+                            {
+                                long _length = zip_inputstream.Length;
+                                while (_length > 0)
+                                {
+                                    int size = zip_inputstream.Read(buffer, 0, buffer.Length);
+                                    fs.Write(buffer, 0, size);
+                                    _length -= size;
+                                }
+
+                                total += zip_entry.CompressedSize;
+                                currentFileName = Path.GetFileName(zip_entry.Name);
+                                if (onWriteFinish != null)
+                                    onWriteFinish(total, length, currentFileName);
+                                fs.Flush();
+                                fs.Close();
+                                fs.Dispose();
+                            }
                         }
-
-                        total += zip_entry.CompressedSize;
-                        currentFileName = Path.GetFileName(zip_entry.Name);
-                        if (onWriteFinish != null)
-                            onWriteFinish(total, length, currentFileName);
-                        fs.Flush();
-                        fs.Close();
-                        fs.Dispose();
                     }
-                }
-                if (onWriteFinish != null)
-                    onWriteFinish(length, length, currentFileName);
+                    if (onWriteFinish != null)
+                        onWriteFinish(length, length, currentFileName);
 
-                // Closes the caller's stream as well.
-                stream.Close();
-                stream.Dispose();
-                zip_inputstream.Close();
-                zip_inputstream.Dispose();
+                    // Closes the caller's stream as well.
+                    stream.Close();
+                    stream.Dispose();
+                    zip_inputstream.Close();
+                    zip_inputstream.Dispose();
+                }
                 GC.Collect();
             }
             catch (Exception e)
@@ -324,8 +330,8 @@ namespace GameLauncher.File
         {
             try
             {
-                FileStream fileStream = System.IO.File.OpenRead(zipFilePath);
-                UnZip(fileStream, unZipPath, onWriteFinish);
+                using (FileStream fileStream = System.IO.File.OpenRead(zipFilePath))
+                    UnZip(fileStream, unZipPath, onWriteFinish);
             }
             catch (Exception e)
             {
