@@ -37,13 +37,13 @@ namespace GameLauncher
 		internal const string VERSION_FILE = "VERSION_FILE";
 		internal const string WORK_FOLDER = "WORK_FOLDER";
 		private int _tryCount;
-		private InvokeMethod invoke1;
-		private InvokeMethod invoke2;
-		private InvokeMethod invoke3;
-		private InvokeMethod invoke5;
+		private InvokeMethod invokeReady;
+		private InvokeMethod invokeShowLauncherUI;
+		private InvokeMethod invokeUnZipping;
+		private InvokeMethod invokeDownLoading;
 		private InvokeMethod invokeClose;
-		private InvokeMethod1 invoke4;
-		private InvokeMethod1 invoke6;
+		private InvokeProgressMethod invokeUnZipProgress;
+		private InvokeProgressMethod invokeDownLoadProgress;
 		private long curDownLoadValue;
 		private long maxDownLoadValue;
 		private WebbrowserOnNewWindow webbrowserOnNew;
@@ -156,7 +156,7 @@ namespace GameLauncher
 		private Dictionary<string, object> registryDict = new Dictionary<string, object>();
 		private int _tryConnentCount = 3;//最大重连数
 		private delegate void InvokeMethod();
-		private delegate void InvokeMethod1(long m, long v);
+		private delegate void InvokeProgressMethod(long maxValue, long value);
 		private List<string> builtInWebSiteUrl = new List<string>()
 		{
 			"http://wzzs.portal.example/mini/login.html",
@@ -169,12 +169,12 @@ namespace GameLauncher
 		{
 			InitializeComponent();
 			InitNotifyIcon();
-			invoke1 = new InvokeMethod(Invoke1);
-			invoke2 = new InvokeMethod(Invoke2);
-			invoke3 = new InvokeMethod(Invoke3);
-			invoke5 = new InvokeMethod(Invoke5);
-			invoke4 = new InvokeMethod1(Invoke4);
-			invoke6 = new InvokeMethod1(Invoke6);
+			invokeReady = new InvokeMethod(InvokeReady);
+			invokeShowLauncherUI = new InvokeMethod(InvokeShowLauncherUI);
+			invokeUnZipping = new InvokeMethod(InvokeUnZipping);
+			invokeDownLoading = new InvokeMethod(InvokeDownLoading);
+			invokeUnZipProgress = new InvokeProgressMethod(InvokeUnZipProgress);
+			invokeDownLoadProgress = new InvokeProgressMethod(InvokeDownLoadProgress);
 			invokeClose = new InvokeMethod(InvokeClose);
 			if (!SearchRegistryKey())
 			{
@@ -398,16 +398,16 @@ namespace GameLauncher
 		{
 			this.Close();
 		}
-		private void Invoke1()
+		private void InvokeReady()
 		{
 			label.Content = "准备完成!";
 			ClientLogHelper.SendLog(40, 15001, "0", "0");
 		}
-		private void Invoke2()
+		private void InvokeShowLauncherUI()
 		{
 			ShowLanucherUI();
 		}
-		private void Invoke3()
+		private void InvokeUnZipping()
 		{
 			string finishStr = "正在解压微端，请稍后...";
 			if (!textBlock.Text.Equals(finishStr))
@@ -416,18 +416,18 @@ namespace GameLauncher
 			}
 			textBlock.Text = finishStr;
 		}
-		private void Invoke4(long m, long value)
+		private void InvokeUnZipProgress(long maxValue, long value)
 		{
-			bar1.Maximum = m;
+			bar1.Maximum = maxValue;
 			bar1.Value = value;
 		}
-		private void Invoke5()
+		private void InvokeDownLoading()
 		{
 			textBlock.Text = "正在下载微端，请稍后...";
 		}
-		private void Invoke6(long m, long value)
+		private void InvokeDownLoadProgress(long maxValue, long value)
 		{
-			bar1.Maximum = m;
+			bar1.Maximum = maxValue;
 			bar1.Value = value;
 		}
 		#endregion
@@ -437,20 +437,20 @@ namespace GameLauncher
 			if (currentValue == maxValue)
 			{
 				FileHelper.Instance.FileDelete((string)registryDict[DOWNLOAD_FILE]);
-				this.Dispatcher.Invoke(DispatcherPriority.Render, invoke1);
+				this.Dispatcher.Invoke(DispatcherPriority.Render, invokeReady);
 				System.Threading.Thread.Sleep(1000);
-				this.Dispatcher.Invoke(DispatcherPriority.Render, invoke2);
+				this.Dispatcher.Invoke(DispatcherPriority.Render, invokeShowLauncherUI);
 				return;
 			}
-			this.Dispatcher.Invoke(DispatcherPriority.Render, invoke3);
-			this.Dispatcher.Invoke(DispatcherPriority.Render, invoke4, maxValue, currentValue);
+			this.Dispatcher.Invoke(DispatcherPriority.Render, invokeUnZipping);
+			this.Dispatcher.Invoke(DispatcherPriority.Render, invokeUnZipProgress, maxValue, currentValue);
 		}
 
 		private void OnProgress(long cv, long mv)
 		{
 			curDownLoadValue += cv;
-			this.Dispatcher.Invoke(DispatcherPriority.Render, invoke5);
-			this.Dispatcher.Invoke(DispatcherPriority.Render, invoke6, maxDownLoadValue, curDownLoadValue);
+			this.Dispatcher.Invoke(DispatcherPriority.Render, invokeDownLoading);
+			this.Dispatcher.Invoke(DispatcherPriority.Render, invokeDownLoadProgress, maxDownLoadValue, curDownLoadValue);
 		}
 
 		/// <summary>
