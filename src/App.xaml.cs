@@ -18,9 +18,9 @@ namespace GameLauncher
 	{
 		protected override void OnStartup(StartupEventArgs e)
 		{
-			Process[] pc2 = System.Diagnostics.Process.GetProcessesByName("GameClient");
+			Process[] gameProcesses = Process.GetProcessesByName("GameClient");
 			string productNameWithoutVersion = "CF8FenvitorGameClient";
-			foreach (Process p in pc2)
+			foreach (Process p in gameProcesses)
 			{
 				try
 				{

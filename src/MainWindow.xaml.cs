@@ -469,11 +469,10 @@ namespace GameLauncher
 				sb.Append(item.Key + "=" + item.Value + "&");
 			}
 			sb.Append("gkey=wzzs&isBrowser=false");
-			string tempParameter = sb.ToString();
 			string fileName = (string)registryDict[EXE_FILE];
 			process.StartInfo.FileName = fileName;
 			process.StartInfo.UseShellExecute = true;
-			process.StartInfo.Arguments = tempParameter;
+			process.StartInfo.Arguments = sb.ToString();
 			process.Start();
 			return process;
 		}
@@ -619,9 +618,9 @@ namespace GameLauncher
 		}
 
 
-		string GetJsonValue(string json, string mathStr)
+		string GetJsonValue(string json, string key)
 		{
-			int subStrStart = json.IndexOf(mathStr);
+			int subStrStart = json.IndexOf(key);
 			if (subStrStart < 0)
 			{
 				return string.Empty;

@@ -37,7 +37,7 @@ namespace GameLauncher.SdkLog
         private const string Tag_Ip = "userip";
         private const string Tag_ServerId = "serverid";
         private const string Tag_Timestamp = "timestamp";
-        private const string Tag_Sigin = "sign";
+        private const string Tag_Sign = "sign";
 
         static JsonData jsonData = new JsonData();
 
@@ -71,12 +71,12 @@ namespace GameLauncher.SdkLog
             //签名规则：先按照字母进行升序排序，然后按照K=V用&进行拼接字符串，
             //最后连接上客户端上报的私钥组成字符串，
             //该字符串的Md5值即为签名
-            var sigin = Format(dict);
+            var signContent = Format(dict);
             // The signature covers every field set above but not "sign" itself, which is added
             // afterwards. A field added after this point would go out unsigned. PrivateKey is only
             // hashed here and never put into the body.
-            var md5Value = GetMD5(sigin + PrivateKey);
-            dict[Tag_Sigin] = md5Value;
+            var md5Value = GetMD5(signContent + PrivateKey);
+            dict[Tag_Sign] = md5Value;
 
 
             // Fields are copied one by one, so a new dict entry is not sent unless it is also
@@ -94,7 +94,7 @@ namespace GameLauncher.SdkLog
             jsonData[Tag_Timestamp] = (JsonData)dict[Tag_Timestamp];
             jsonData[Tag_OpenId] = (JsonData)dict[Tag_OpenId];
             jsonData[Tag_OpType] = (JsonData)dict[Tag_OpType];
-            jsonData[Tag_Sigin] = (JsonData)dict[Tag_Sigin];
+            jsonData[Tag_Sign] = (JsonData)dict[Tag_Sign];
             var str = jsonData.ToJson();
 
             HttpHelper.Instance.PostRequestJson(ServerURL, str);
