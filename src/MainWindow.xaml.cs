@@ -53,11 +53,11 @@ namespace GameLauncher
 		internal string GetDiskUnit(long size)
 		{
 			if (size >= _gb)
-				return ((((float)size) / ((float)_gb))).ToString("f2") + GB;
+				return ((float)size / _gb).ToString("f2") + GB;
 			else if (size >= _mb)
-				return ((((float)size) / ((float)_mb))).ToString("f2") + MB;
+				return ((float)size / _mb).ToString("f2") + MB;
 			else if (size >= _kb)
-				return ((((float)size) / ((float)_kb))).ToString("f2") + KB;
+				return ((float)size / _kb).ToString("f2") + KB;
 
 			return size + B;
 		}

@@ -82,19 +82,19 @@ namespace GameLauncher.SdkLog
             // Fields are copied one by one, so a new dict entry is not sent unless it is also
             // added here.
             jsonData.Clear();
-            jsonData[Tag_LogName] = (JsonData)dict[Tag_LogName];
-            jsonData[Tag_AppId] = (JsonData)dict[Tag_AppId];
-            jsonData[Tag_ClientId] = (JsonData)dict[Tag_ClientId];
-            jsonData[Tag_Version] = (JsonData)dict[Tag_Version];
-            jsonData[Tag_Publisher] = (JsonData)dict[Tag_Publisher];
-            jsonData[Tag_ServerId] = (JsonData)dict[Tag_ServerId];
-            jsonData[Tag_OS] = (JsonData)dict[Tag_OS];
-            jsonData[Tag_MAC] = (JsonData)dict[Tag_MAC];
-            jsonData[Tag_Ip] = (JsonData)dict[Tag_Ip];
-            jsonData[Tag_Timestamp] = (JsonData)dict[Tag_Timestamp];
-            jsonData[Tag_OpenId] = (JsonData)dict[Tag_OpenId];
-            jsonData[Tag_OpType] = (JsonData)dict[Tag_OpType];
-            jsonData[Tag_Sign] = (JsonData)dict[Tag_Sign];
+            jsonData[Tag_LogName] = dict[Tag_LogName];
+            jsonData[Tag_AppId] = dict[Tag_AppId];
+            jsonData[Tag_ClientId] = dict[Tag_ClientId];
+            jsonData[Tag_Version] = dict[Tag_Version];
+            jsonData[Tag_Publisher] = dict[Tag_Publisher];
+            jsonData[Tag_ServerId] = dict[Tag_ServerId];
+            jsonData[Tag_OS] = dict[Tag_OS];
+            jsonData[Tag_MAC] = dict[Tag_MAC];
+            jsonData[Tag_Ip] = dict[Tag_Ip];
+            jsonData[Tag_Timestamp] = dict[Tag_Timestamp];
+            jsonData[Tag_OpenId] = dict[Tag_OpenId];
+            jsonData[Tag_OpType] = dict[Tag_OpType];
+            jsonData[Tag_Sign] = dict[Tag_Sign];
             var str = jsonData.ToJson();
 
             HttpHelper.Instance.PostRequestJson(ServerURL, str);

@@ -123,8 +123,8 @@ namespace GameLauncher.Utility
                     Size size = new Size();
                     // HORZRES and VERTRES give the screen size in pixels, with the taskbar not
                     // subtracted.
-                    size.Width = (double)GetDeviceCaps(hdc, HORZRES);
-                    size.Height = (double)GetDeviceCaps(hdc, VERTRES);
+                    size.Width = GetDeviceCaps(hdc, HORZRES);
+                    size.Height = GetDeviceCaps(hdc, VERTRES);
                     ReleaseDC(IntPtr.Zero, hdc);
                     return size;
                 }
@@ -167,8 +167,8 @@ namespace GameLauncher.Utility
                 {
                     IntPtr di = GetDC(IntPtr.Zero);
                     Size size = new Size();
-                    size.Width = (double)GetDeviceCaps(di, DESKTOPHORZRES);
-                    size.Height = (double)GetDeviceCaps(di, DESKTOPVERTRES);
+                    size.Width = GetDeviceCaps(di, DESKTOPHORZRES);
+                    size.Height = GetDeviceCaps(di, DESKTOPVERTRES);
                     ReleaseDC(IntPtr.Zero, di);
                     return size;
                 }
@@ -186,7 +186,7 @@ namespace GameLauncher.Utility
                     int logic = GetDeviceCaps(di, HORZRES);//逻辑大小
                     ReleaseDC(IntPtr.Zero, di);
                     // Physical over logical width: 1920 physical and 1536 logical give 1.25.
-                    return (float)actual / (float)logic;
+                    return (float)actual / logic;
                 }
             }
 
@@ -201,7 +201,7 @@ namespace GameLauncher.Utility
                     int actual = GetDeviceCaps(di, DESKTOPVERTRES);    //实际大小
                     int logic = GetDeviceCaps(di, VERTRES);            //逻辑大小
                     ReleaseDC(IntPtr.Zero, di);
-                    return (float)actual / (float)logic;
+                    return (float)actual / logic;
                 }
             }
 
