@@ -164,7 +164,6 @@ namespace GameLauncher.File
             try
             {
                 Byte[] buffer = new Byte[16384];
-                int i = 0;
                 long total = len;
                 int progressSpeed = 0;
                 TimeSpan previousTimeSpan = new TimeSpan(DateTime.Now.Ticks);
@@ -175,7 +174,6 @@ namespace GameLauncher.File
                         break;
                     nativeStream.Write(buffer, 0, size);
                     //进度条
-                    i += size;
                     progressSpeed += size;
                     //计算速度
                     TimeSpan currentTimeSpan = new TimeSpan(DateTime.Now.Ticks);
@@ -216,7 +214,6 @@ namespace GameLauncher.File
                 using (FileStream sw = new FileStream(outputPath, FileMode.Create))
                 {
                     Byte[] buffer = new Byte[16384];
-                    int i = 0;
                     long total = len;
                     while (len > 0)
                     {
@@ -225,7 +222,6 @@ namespace GameLauncher.File
                             break;
                         sw.Write(buffer, 0, size);
                         //进度条
-                        i += size;
                         if (onProgress != null)
                             onProgress(size, total);
                         len -= size;
