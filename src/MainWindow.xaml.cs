@@ -109,7 +109,7 @@ namespace GameLauncher
 			}
 		}
 
-		private void GotoDwonLoad()
+		private void GotoDownLoad()
 		{
 			this.DownLoadGrid.Visibility = Visibility.Visible;
 			System.Threading.Thread.Sleep(1000);
@@ -135,10 +135,10 @@ namespace GameLauncher
 				if (!_gameProcess.HasExited)
 					return;
 
-			ShowLanucherWindow();
+			ShowLauncherWindow();
 		}
 
-		private void ShowLanucherWindow()
+		private void ShowLauncherWindow()
 		{
 			this.notifyIcon.Visible = false;
 			isTapServer = false;
@@ -154,7 +154,7 @@ namespace GameLauncher
 		long _mb = 1048576;
 		long _kb = 1024;
 		private Dictionary<string, object> registryDict = new Dictionary<string, object>();
-		private int _tryConnentCount = 3;//最大重连数
+		private int _tryConnectCount = 3;//最大重连数
 		private delegate void InvokeMethod();
 		private delegate void InvokeProgressMethod(long maxValue, long value);
 		private List<string> builtInWebSiteUrl = new List<string>()
@@ -216,7 +216,7 @@ namespace GameLauncher
 		/// <summary>
 		/// 进入启动页
 		/// </summary>
-		private void ShowLanucherUI()
+		private void ShowLauncherUI()
 		{
 			this.DownLoadGrid.Visibility = Visibility.Hidden;
 			this.LauncherGrid.Visibility = Visibility.Visible;
@@ -342,7 +342,7 @@ namespace GameLauncher
 					MessageBox.Show("游戏程序 Zip文件 MD5校验失败!!");
 					Thread.Sleep(2000);
 					curDownLoadValue = 0;
-					if (_tryCount++ >= _tryConnentCount)
+					if (_tryCount++ >= _tryConnectCount)
 					{
 						MessageBox.Show("已超出最大重连次数，请重新打开应用程序！");
 						this.Dispatcher.Invoke(DispatcherPriority.Send, invokeClose);
@@ -375,7 +375,7 @@ namespace GameLauncher
 					localFileStream.Dispose();
 					localFileStream = null;
 				}
-				if (_tryCount >= _tryConnentCount)
+				if (_tryCount >= _tryConnectCount)
 				{
 					#region 跳开 下载遇到异常 则二次重下载
 					MessageBox.Show("已超出最大重连次数，请重新打开应用程序！");
@@ -384,8 +384,8 @@ namespace GameLauncher
 					#endregion
 				}
 				_tryCount++;
-				MessageBox.Show(string.Format("出现异常!尝试重连接:{0}/{1}", _tryCount, _tryConnentCount));
-				if (_tryCount <= _tryConnentCount)
+				MessageBox.Show(string.Format("出现异常!尝试重连接:{0}/{1}", _tryCount, _tryConnectCount));
+				if (_tryCount <= _tryConnectCount)
 				{
 					Thread.Sleep(2000);
 					DoDownLoad();
@@ -405,7 +405,7 @@ namespace GameLauncher
 		}
 		private void InvokeShowLauncherUI()
 		{
-			ShowLanucherUI();
+			ShowLauncherUI();
 		}
 		private void InvokeUnZipping()
 		{
@@ -496,7 +496,7 @@ namespace GameLauncher
 				//暂时开始直接跳过
 				if (VersionManager.Instance.SkipVersion)
 				{
-					ShowLanucherUI();
+					ShowLauncherUI();
 				}
 				else
 				{
@@ -505,17 +505,17 @@ namespace GameLauncher
 					ClientLogHelper.SendLog(11, 15001, "0", "0", remoteUrlZip + "-" + tempVersion);
 					if (flag)//若是需要重新下载就重新下载
 					{
-						GotoDwonLoad();
+						GotoDownLoad();
 					}
 					else
 					{
-						ShowLanucherUI();
+						ShowLauncherUI();
 					}
 				}
 			}
 			else
 			{
-				GotoDwonLoad();
+				GotoDownLoad();
 			}
 			TickHandler();
 		}
@@ -537,7 +537,7 @@ namespace GameLauncher
 						{
 							_gameProcess = null;
 						}
-						ShowLanucherWindow();
+						ShowLauncherWindow();
 					}
 				}
 			});

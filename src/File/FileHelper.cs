@@ -138,13 +138,13 @@ namespace GameLauncher.File
             return WritePrivateProfileString(section, key, value, filePath);
         }
         //删除节点
-        public int DelectINISection(string section, string filePath)
+        public int DeleteINISection(string section, string filePath)
         {
             // A null key makes WritePrivateProfileString remove the whole section.
             return WriteINI(section, null, null, filePath);
         }
         //删除key
-        public int DelectINIKey(string section, string key, string filePath)
+        public int DeleteINIKey(string section, string key, string filePath)
         {
             // A null value removes just this key.
             return WriteINI(section, key, null, filePath);

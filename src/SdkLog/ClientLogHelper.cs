@@ -181,7 +181,7 @@ namespace GameLauncher.SdkLog
             return ToHexString(Provider.ComputeHash(bytes));
         }
 
-        private static readonly String S_HexFormate = "X2";
+        private static readonly String S_HexFormat = "X2";
         public static String ToHexString(byte[] bytes)
         {
             var result = string.Empty;
@@ -190,7 +190,7 @@ namespace GameLauncher.SdkLog
                 var strB = new StringBuilder();
                 for (var i = 0; i < bytes.Length; i++)
                 {
-                    strB.Append(bytes[i].ToString(S_HexFormate));
+                    strB.Append(bytes[i].ToString(S_HexFormat));
                 }
                 // "X2" gives two uppercase hex digits per byte, which are lowered here. Byte 10
                 // becomes "0a", so an MD5 hash yields 32 characters. Null input yields an empty
